@@ -50,6 +50,11 @@ namespace Common.Tests
             error = await Assert.ThrowsAsync<ServiceErrorException>(() => failed.EnsureSuccessStatusCodeOrThrowServiceErrorException());
             Assert.Equal(HttpStatusCode.InternalServerError, error.StatusCode);
             Assert.Equal("Internal Server Error", error.Message);
+
+            var page = await Get(HttpStatusCode.BadGateway, "<html>Bad Gateway</html>");
+            error = await Assert.ThrowsAsync<ServiceErrorException>(() => page.EnsureSuccessStatusCodeOrThrowServiceErrorException());
+            Assert.Equal(HttpStatusCode.BadGateway, error.StatusCode);
+            Assert.Equal("Bad Gateway", error.Message);
         }
     }
 }

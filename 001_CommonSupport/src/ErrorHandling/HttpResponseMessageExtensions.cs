@@ -16,9 +16,16 @@ namespace Common.Support.ErrorHandling
 
             var stringContent = await response.Content.ReadAsStringAsync();
 
-            // Null when the body is empty or JSON null, which leads to the reason-phrase fallback
-            // below.
-            var serviceErrorResponse = JsonConvert.DeserializeObject<ServiceErrorResponse>(stringContent);
+            // Null when the body is empty, JSON null or not a JSON error object, which leads to the
+            // reason-phrase fallback below.
+            ServiceErrorResponse serviceErrorResponse = null;
+            try
+            {
+                serviceErrorResponse = JsonConvert.DeserializeObject<ServiceErrorResponse>(stringContent);
+            }
+            catch (JsonException)
+            {
+            }
 
             // The body has already been read into a string, so disposing here loses nothing the
             // exception needs.
