@@ -50,15 +50,15 @@ namespace Common.CommonMapper.Support
     {
         string AutoMapper.ITypeConverter<DateTime, string>.Convert(AutoMapper.ResolutionContext context)
         {
-            var sourse = (DateTime)context.SourceValue;
-            return sourse.ToStandardizedString();
+            var source = (DateTime)context.SourceValue;
+            return source.ToStandardizedString();
         }
 
         string AutoMapper.ITypeConverter<DateTime?, string>.Convert(AutoMapper.ResolutionContext context)
         {
-            var sourse = (DateTime?)context.SourceValue;
+            var source = (DateTime?)context.SourceValue;
             // A null DateTime? yields a null string rather than a formatted default.
-            return sourse?.ToStandardizedString();
+            return source?.ToStandardizedString();
         }
     }
 
