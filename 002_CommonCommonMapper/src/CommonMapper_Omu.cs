@@ -69,8 +69,8 @@ namespace Common.CommonMapper
         }
         protected override void SetValue(object source, object target, PropertyInfo sp, PropertyInfo tp)
         {
-            var entity = (DateTime)sp.GetValue(source);
-            tp.SetValue(target, entity.ToStandardizedString());
+            var value = (DateTime)sp.GetValue(source);
+            tp.SetValue(target, value.ToStandardizedString());
         }
     }
     public class StrToDateInjection : Omu.ValueInjecter.Injections.LoopInjection
@@ -83,8 +83,8 @@ namespace Common.CommonMapper
         {
             // A null string property reaches ToStandardizedDateTimeSilently as null; how that is
             // handled depends on the extension.
-            var entity = (string )sp.GetValue(source);
-            tp.SetValue(target, entity.ToStandardizedDateTimeSilently());
+            var value = (string)sp.GetValue(source);
+            tp.SetValue(target, value.ToStandardizedDateTimeSilently());
         }
     }
     public class IdentifierStringToGuidInjection: Omu.ValueInjecter.Injections.LoopInjection
@@ -95,8 +95,8 @@ namespace Common.CommonMapper
         }
         protected override void SetValue(object source, object target, PropertyInfo sp, PropertyInfo tp)
         {
-            var entity = (string)sp.GetValue(source);
-            tp.SetValue(target, entity.ToGuid(true));
+            var value = (string)sp.GetValue(source);
+            tp.SetValue(target, value.ToGuid(true));
         }
     }
     public class IdentifierGuidToStringInjection : Omu.ValueInjecter.Injections.LoopInjection
@@ -108,8 +108,8 @@ namespace Common.CommonMapper
         protected override void SetValue(object source, object target, PropertyInfo sp, PropertyInfo tp)
         {
             // Guid.ToString() with no format gives the hyphenated "D" form, 36 characters.
-            var entity = (Guid)sp.GetValue(source);
-            tp.SetValue(target, entity.ToString());
+            var value = (Guid)sp.GetValue(source);
+            tp.SetValue(target, value.ToString());
         }
     }
 }
